@@ -1,0 +1,46 @@
+using System;
+using java = global::java;
+
+/// <summary>
+/// Keeps distinct error messages in a static set that the whole process shares, so a message added
+/// more than once is kept only once.
+/// </summary>
+public class DctmErrorMsgHandling : java.lang.Object
+{
+    private static java.util.HashSet m_stringList;
+
+    public static void AddMessageToList(string @string)
+    {
+        m_stringList.add((object)@string);
+    }
+
+    public static void InitErrorMessages()
+    {
+        m_stringList.clear();
+    }
+
+    public static string GetStringListAsString()
+    {
+        java.lang.StringBuffer obj = new java.lang.StringBuffer();
+        java.util.Iterator iterator = m_stringList.iterator();
+        while (iterator.hasNext())
+        {
+            string stringValue = (string)iterator.next();
+            obj.append(stringValue);
+        }
+
+        // Messages are joined with no separator, and HashSet does not keep them in the order they
+        // were added.
+        return obj.toString();
+    }
+
+    static DctmErrorMsgHandling()
+    {
+        m_stringList = new java.util.HashSet();
+    }
+
+    public DctmErrorMsgHandling()
+        : base()
+    {
+    }
+}
