@@ -1,5 +1,4 @@
 using System;
-using java = global::java;
 
 /// <summary>
 /// Keeps distinct error messages in a static set that the whole process shares, so a message added

@@ -50,17 +50,18 @@ public class DctmRestConnector : java.lang.Object
     public static void main(string[] args) {
         DctmRestConnector connector = new DctmRestConnector();
         string connTitle = "MyRepo";
-        string server = "http://203.0.113.10:8080";
+        string server = args.Length > 0 ? args[0] : "http://203.0.113.10:8080";
         string userName = "sampleuser";
         string password = "PASSWORD_PLACEHOLDER";
         string repository = "MyRepo";
         // The connection title and repository name are the same here, but they are separate
         // values: the title only keys the session for later calls.
-        connector.CreateHTTPConnection(connTitle, server, userName, password, repository);
-        connector.GetCabinets(connTitle);
+        java.lang.System.@out.println(java.lang.String.valueOf(connector.CreateHTTPConnection(connTitle, server, userName, password, repository)));
+        java.lang.System.@out.println(connector.GetCabinets(connTitle));
         // The container is passed as a complete folder URI, not a path, and the file path is local
         // to this machine.
-        connector.CreateFile(connTitle, "http://203.0.113.10:8080/dctm-rest/repositories/MyRepo/folders/0c0007c280005d21", "C:\\Program Files (x86)\\Adobe\\AdobeFrameMaker2016\\Samples\\MoreSamples\\Books\\Glossary.fm");
+        java.lang.System.@out.println(connector.CreateFile(connTitle, server + "/dctm-rest/repositories/MyRepo/folders/0c0007c280005d21", args.Length > 1 ? args[1] : "C:\\Program Files (x86)\\Adobe\\AdobeFrameMaker2016\\Samples\\MoreSamples\\Books\\Glossary.fm"));
+        java.lang.System.@out.println(connector.GetErrorMessages());
     }
     
     [LineNumberTable(new byte[] { 159, 171, 101, 104 })]

@@ -1,5 +1,4 @@
 using org.apache.http.impl.client;
-using java = global::java;
 
 /// <summary>
 /// All fields are static, so every instance shares one set of settings, and the most recent

@@ -345,8 +345,7 @@ public class HttpRestUtil
 		{
 			string props = getNodeProps(connTitle, nodeUri);
 			string selfLink = ParseResponseJson.GetNodeLink(props, "self");
-			sendDeleteRequest(connTitle, selfLink);
-			return true;
+			return sendDeleteRequest(connTitle, selfLink);
 		}
 		catch (Exception ex)
 		{
@@ -718,8 +717,7 @@ public class HttpRestUtil
 			{
 				checkinLink = ParseResponseJson.GetNodeLink(props, "");
 			}
-			checkinFile(connTitle, checkinLink, versionLabel, description, filePath);
-			return true;
+			return checkinFile(connTitle, checkinLink, versionLabel, description, filePath);
 		}
 		catch (Exception ex)
 		{
