@@ -253,18 +253,12 @@ namespace java.io
         }
     }
 
+    // Standard output only: it writes to whatever Console.Out is at the time of the call.
     public class PrintStream : java.lang.Object
     {
-        private readonly global::System.IO.TextWriter writer;
-
-        internal PrintStream(global::System.IO.TextWriter writer)
-        {
-            this.writer = writer;
-        }
-
         public virtual void println(string x)
         {
-            writer.WriteLine(java.lang.String.valueOf(x));
+            global::System.Console.Out.WriteLine(java.lang.String.valueOf(x));
         }
     }
 

@@ -125,7 +125,7 @@ namespace java.lang
 
     public static class System
     {
-        public static readonly java.io.PrintStream @out = new java.io.PrintStream(global::System.Console.Out);
+        public static readonly java.io.PrintStream @out = new java.io.PrintStream();
 
         public static string getenv(string name)
         {
