@@ -4,17 +4,8 @@ using static RepositoryFixture;
 
 // One short test for each job, through DctmRestConnector (HttpRestUtil for jobs 16 and 17) as a caller uses it.
 [Collection("repository")]
-public class ConnectorTests
+public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
 {
-    private readonly RepositoryFixture repo;
-    private readonly DctmRestConnector connector;
-
-    public ConnectorTests(RepositoryFixture repo)
-    {
-        this.repo = repo;
-        connector = repo.Connector;
-    }
-
     [Fact]
     public void Job01_SignIn()
     {

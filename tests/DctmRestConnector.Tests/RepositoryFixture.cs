@@ -11,11 +11,13 @@ public sealed class RepositoryFixture
     public const string Title = "tests";
     public readonly string Server;
     public readonly string Folder;
-    public readonly string Work = Directory.CreateTempSubdirectory("dctm-tests").FullName;
+    // The code joins paths with backslashes, which are plain file-name characters here, so its files sit beside Work.
+    public readonly string Work = Path.Combine(Directory.CreateTempSubdirectory("dctm-tests").FullName, "work");
     public readonly DctmRestConnector Connector = new DctmRestConnector();
 
     public RepositoryFixture()
     {
+        Directory.CreateDirectory(Work);
         Environment.SetEnvironmentVariable("TEMP", Work);
         Environment.SetEnvironmentVariable("APPDATA", Work);
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -67,4 +69,10 @@ public sealed class RepositoryFixture
 [CollectionDefinition("repository")]
 public sealed class RepositoryCollection : ICollectionFixture<RepositoryFixture>
 {
+}
+
+public abstract class RepositoryTests(RepositoryFixture repo)
+{
+    protected readonly RepositoryFixture repo = repo;
+    protected readonly DctmRestConnector connector = repo.Connector;
 }

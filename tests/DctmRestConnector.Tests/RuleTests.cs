@@ -3,17 +3,8 @@ using static RepositoryFixture;
 
 // The rules and error paths that the jobs rest on, each once.
 [Collection("repository")]
-public class RuleTests
+public class RuleTests(RepositoryFixture repo) : RepositoryTests(repo)
 {
-    private readonly RepositoryFixture repo;
-    private readonly DctmRestConnector connector;
-
-    public RuleTests(RepositoryFixture repo)
-    {
-        this.repo = repo;
-        connector = repo.Connector;
-    }
-
     [Fact]
     public void WrongPasswordFailsSignIn()
     {
