@@ -2,6 +2,7 @@
 // are sent for real with System.Net.Http.HttpClient; status, reason phrase, headers and body come from the real response.
 namespace org.apache.http
 {
+    using System.Linq;
     using System.Net.Http;
 
     public sealed class HttpHost : java.lang.Object
@@ -121,14 +122,7 @@ namespace org.apache.http
         {
             statusLine = new StatusLine((int)message.StatusCode, message.ReasonPhrase);
             var list = new global::System.Collections.Generic.List<Header>();
-            foreach (var header in message.Headers)
-            {
-                foreach (string value in header.Value)
-                {
-                    list.Add(new Header(header.Key, value));
-                }
-            }
-            foreach (var header in message.Content.Headers)
+            foreach (var header in message.Headers.Concat(message.Content.Headers))
             {
                 foreach (string value in header.Value)
                 {

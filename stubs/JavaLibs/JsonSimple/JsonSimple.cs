@@ -17,12 +17,7 @@ namespace org.json.simple
 
         public virtual string toJSONString()
         {
-            var stream = new global::System.IO.MemoryStream();
-            using (var writer = new Utf8JsonWriter(stream))
-            {
-                write(writer, this);
-            }
-            return global::System.Text.Encoding.UTF8.GetString(stream.ToArray());
+            return serialize(this);
         }
 
         public override string ToString()
@@ -30,7 +25,17 @@ namespace org.json.simple
             return toJSONString();
         }
 
-        internal static void write(Utf8JsonWriter writer, object value)
+        internal static string serialize(object value)
+        {
+            var stream = new global::System.IO.MemoryStream();
+            using (var writer = new Utf8JsonWriter(stream))
+            {
+                write(writer, value);
+            }
+            return global::System.Text.Encoding.UTF8.GetString(stream.ToArray());
+        }
+
+        private static void write(Utf8JsonWriter writer, object value)
         {
             switch (value)
             {
@@ -97,12 +102,7 @@ namespace org.json.simple
 
         public override string ToString()
         {
-            var stream = new global::System.IO.MemoryStream();
-            using (var writer = new Utf8JsonWriter(stream))
-            {
-                JSONObject.write(writer, this);
-            }
-            return global::System.Text.Encoding.UTF8.GetString(stream.ToArray());
+            return JSONObject.serialize(this);
         }
     }
 }

@@ -10,6 +10,11 @@ namespace java.io
         {
         }
 
+        internal static void Run(global::System.Action action)
+        {
+            Run(() => { action(); return true; });
+        }
+
         internal static T Run<T>(global::System.Func<T> action)
         {
             try
@@ -127,12 +132,12 @@ namespace java.io
 
         public virtual void flush()
         {
-            IOException.Run(() => { stream.Flush(); return 0; });
+            IOException.Run(() => stream.Flush());
         }
 
         public virtual void close()
         {
-            IOException.Run(() => { stream.Dispose(); return 0; });
+            IOException.Run(() => stream.Dispose());
         }
     }
 
@@ -163,17 +168,17 @@ namespace java.io
 
         public override void write(string str)
         {
-            IOException.Run(() => { writer.Write(str); return 0; });
+            IOException.Run(() => writer.Write(str));
         }
 
         public override void flush()
         {
-            IOException.Run(() => { writer.Flush(); return 0; });
+            IOException.Run(() => writer.Flush());
         }
 
         public override void close()
         {
-            IOException.Run(() => { writer.Dispose(); return 0; });
+            IOException.Run(() => writer.Dispose());
         }
     }
 
