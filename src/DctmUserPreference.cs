@@ -1,22 +1,21 @@
 using org.apache.http.impl.client;
 
 /// <summary>
-/// All fields are static, so every instance shares one set of settings, and the most recent
-/// constructor call or setter replaces them for everyone.
+/// The settings of one session; every instance keeps its own.
 /// </summary>
 public class DctmUserPreference : java.lang.Object
 {
-    private static string server;
+    private string server;
 
-    private static string userName;
+    private string userName;
 
-    private static string password;
+    private string password;
 
-    private static string repository;
+    private string repository;
 
-    private static string rootNode;
+    private string rootNode;
 
-    private static CloseableHttpClient client;
+    private CloseableHttpClient client;
 
     public DctmUserPreference(string server, string userName, string password, string repository, CloseableHttpClient client)
         : base()
@@ -59,32 +58,32 @@ public class DctmUserPreference : java.lang.Object
 
     public virtual void setServer(string server)
     {
-        DctmUserPreference.server = server;
+        this.server = server;
     }
 
     public virtual void setUserName(string userName)
     {
-        DctmUserPreference.userName = userName;
+        this.userName = userName;
     }
 
     public virtual void setPassword(string password)
     {
-        DctmUserPreference.password = password;
+        this.password = password;
     }
 
     public virtual void setRepository(string repository)
     {
-        DctmUserPreference.repository = repository;
+        this.repository = repository;
     }
 
     public virtual void setRootNode(string rootNode)
     {
-        DctmUserPreference.rootNode = rootNode;
+        this.rootNode = rootNode;
     }
 
     public virtual void setClient(CloseableHttpClient client)
     {
-        DctmUserPreference.client = client;
+        this.client = client;
     }
 
     public virtual string getRootNode()

@@ -30,9 +30,15 @@ public class DctmUtils : java.lang.Object
             // file instead of replacing it.
             fileWriter = new java.io.FileWriter(file.getAbsoluteFile(), true);
             bufferedWriter = new java.io.BufferedWriter((java.io.Writer)fileWriter);
-            ((java.io.Writer)bufferedWriter).write(data);
-            bufferedWriter.close();
-            ((java.io.OutputStreamWriter)fileWriter).close();
+            try
+            {
+                ((java.io.Writer)bufferedWriter).write(data);
+            }
+            finally
+            {
+                bufferedWriter.close();
+                ((java.io.OutputStreamWriter)fileWriter).close();
+            }
         }
         catch (System.Exception ex)
         {
@@ -49,8 +55,8 @@ public class DctmUtils : java.lang.Object
     }
 
     /// <summary>
-    /// Reads the whole stream as text using the platform default charset and returns it, with the
-    /// caller's stream closed.
+    /// Reads the whole stream as text using the platform default charset and returns it, or null
+    /// when reading fails, with the caller's stream closed.
     /// </summary>
     public static string GetStringFromInputStream(java.io.InputStream @is)
     {
@@ -70,6 +76,7 @@ public class DctmUtils : java.lang.Object
         catch (java.io.IOException ex)
         {
             ex.printStackTrace();
+            return null;
         }
         finally
         {
@@ -96,7 +103,7 @@ public class DctmUtils : java.lang.Object
 
     /// <summary>
     /// Copies the stream into the file, replacing any earlier content, and closes both the stream
-    /// and the file.
+    /// and the file. A failure is printed and rethrown to the caller.
     /// </summary>
     public static void WriteToFile(java.io.InputStream instream, string fileName)
     {
@@ -122,12 +129,18 @@ public class DctmUtils : java.lang.Object
             }
 
             fileOutputStream = new java.io.FileOutputStream(file);
-            org.apache.commons.io.IOUtils.copyLarge((java.io.InputStream)instream, (java.io.OutputStream)fileOutputStream);
-            // The input stream is closed here on success only; if the copy throws, it is left open
-            // for the caller.
-            instream.close();
-            ((java.io.OutputStream)fileOutputStream).flush();
-            ((java.io.OutputStream)fileOutputStream).close();
+            try
+            {
+                org.apache.commons.io.IOUtils.copyLarge((java.io.InputStream)instream, (java.io.OutputStream)fileOutputStream);
+                // The input stream is closed here on success only; if the copy throws, it is left open
+                // for the caller.
+                instream.close();
+                ((java.io.OutputStream)fileOutputStream).flush();
+            }
+            finally
+            {
+                ((java.io.OutputStream)fileOutputStream).close();
+            }
         }
         catch (System.Exception ex)
         {
@@ -138,6 +151,7 @@ public class DctmUtils : java.lang.Object
             }
 
             java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage((System.Exception)ex2));
+            throw;
         }
     }
 }

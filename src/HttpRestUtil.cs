@@ -47,10 +47,11 @@ public class HttpRestUtil
 	/// <summary>
 	/// Signs in by fetching the cabinets list once with the given credentials. Any 2xx or 3xx
 	/// status counts as success and returns the client for reuse. On failure or any exception, it
-	/// logs to the shared list and returns null.
+	/// logs to the shared list, closes the client and returns null.
 	/// </summary>
 	private static CloseableHttpClient getHttpClientForDctmServer(string server, string userName, string password, string repository)
 	{
+		CloseableHttpClient httpClient = null;
 		try
 		{
 			URL url = new URL(server);
@@ -59,11 +60,11 @@ public class HttpRestUtil
 			PoolingHttpClientConnectionManager connectionManager = new PoolingHttpClientConnectionManager();
 			connectionManager.setMaxTotal(MYTHREADS);
 			connectionManager.setDefaultMaxPerRoute(MYTHREADS);
-			CloseableHttpClient httpClient = HttpClients.custom().setConnectionManager(connectionManager).build();
+			httpClient = HttpClients.custom().setConnectionManager(connectionManager).build();
 			// Host, port and scheme come from the server URL. getPort returns -1 when the URL has
-			// no explicit port, and that value is passed on as is.
+			// no explicit port; HttpHost then uses the scheme's default, and the login URI names none.
 			HttpHost httpHost = new HttpHost(url.getHost(), url.getPort(), url.getProtocol());
-			string loginUri = url.getProtocol() + "://" + url.getHost() + ":" + url.getPort() + m_repositories + repository + m_cabinets;
+			string loginUri = url.getProtocol() + "://" + url.getHost() + (url.getPort() == -1 ? "" : ":" + url.getPort()) + m_repositories + repository + m_cabinets;
 			HttpGet httpGet = new HttpGet(loginUri);
 			HttpResponse response = httpClient.execute(httpHost, httpGet, myHttpGetContext(httpHost, userName, password));
 			int httpResult = response.getStatusLine().getStatusCode();
@@ -80,6 +81,11 @@ public class HttpRestUtil
 		catch (Exception ex)
 		{
 			DctmErrorMsgHandling.AddMessageToList("Login failed: " + ex.Message + "\n");
+		}
+		// A client whose sign-in failed is closed before it is dropped.
+		if (httpClient != null)
+		{
+			httpClient.close();
 		}
 		return null;
 	}
@@ -210,25 +216,33 @@ public class HttpRestUtil
 
 	/// <summary>
 	/// A session is stored only after a successful sign-in. Reusing a title replaces the earlier
-	/// session in the map.
+	/// session in the map and closes its client.
 	/// </summary>
 	public static bool CreateConnection(string connTitle, string server, string userName, string password, string repository)
 	{
 		CloseableHttpClient httpClient = getHttpClientForDctmServer(server, userName, password, repository);
 		if (httpClient != null)
 		{
-			m_dctmUserPrefMap.put(connTitle, new DctmUserPreference(server, userName, password, repository, httpClient));
+			DctmUserPreference previous = (DctmUserPreference)m_dctmUserPrefMap.put(connTitle, new DctmUserPreference(server, userName, password, repository, httpClient));
+			if (previous != null)
+			{
+				previous.getClient().close();
+			}
 			return true;
 		}
 		return false;
 	}
 
 	/// <summary>
-	/// Only removes the map entry. The stored client is not closed here.
+	/// Removes the map entry and closes the stored client.
 	/// </summary>
 	public static void CloseConnection(string connTitle)
 	{
-		m_dctmUserPrefMap.remove(connTitle);
+		DctmUserPreference userPreference = (DctmUserPreference)m_dctmUserPrefMap.remove(connTitle);
+		if (userPreference != null)
+		{
+			userPreference.getClient().close();
+		}
 	}
 
 	public static string GetCabinetsAsString(string connTitle)
@@ -298,7 +312,7 @@ public class HttpRestUtil
 
 	/// <summary>
 	/// A checkout locks the current version through its "checkout" link, then downloads the node.
-	/// The download runs even when the lock request failed, because that result is not checked.
+	/// When the lock request fails, nothing is downloaded and null is returned.
 	/// </summary>
 	public static string CheckoutNode(string connTitle, string nodeuri)
 	{
@@ -308,7 +322,10 @@ public class HttpRestUtil
 			string currentVersion = ParseResponseJson.GetNodeLink(props, m_currentVersion);
 			props = getNodeProps(connTitle, currentVersion);
 			string checkoutLink = ParseResponseJson.GetNodeLink(props, "checkout");
-			sendLockRequest(connTitle, checkoutLink);
+			if (sendLockRequest(connTitle, checkoutLink) == null)
+			{
+				return null;
+			}
 			return DownloadNode(connTitle, nodeuri);
 		}
 		catch (Exception ex)
@@ -418,7 +435,10 @@ public class HttpRestUtil
 			string primaryContent = ParseResponseJson.GetNodeLink(props, "primary-content");
 			props = getNodeProps(connTitle, primaryContent + m_mediaLocal);
 			string enclosure = ParseResponseJson.GetNodeLink(props, "enclosure");
-			downloadFile(connTitle, enclosure, localPath);
+			if (!downloadFile(connTitle, enclosure, localPath))
+			{
+				return null;
+			}
 			return localPath;
 		}
 		catch (Exception ex)
@@ -482,10 +502,10 @@ public class HttpRestUtil
 	}
 
 	/// <summary>
-	/// Saves the response body to localPath as a UTF-8 string. Errors are logged and not rethrown,
-	/// so DownloadNode still returns the path.
+	/// Saves the response body to localPath byte for byte. Errors are logged and false is
+	/// returned, so DownloadNode returns null.
 	/// </summary>
-	private static void downloadFile(string connTitle, string contentUri, string localPath)
+	private static bool downloadFile(string connTitle, string contentUri, string localPath)
 	{
 		try
 		{
@@ -501,10 +521,9 @@ public class HttpRestUtil
 				HttpEntity entity = response.getEntity();
 				if (entity != null)
 				{
-					string content = EntityUtils.toString(entity, "UTF-8");
-					DctmUtils.WriteStringToFile(localPath, content);
+					DctmUtils.WriteToFile(entity.getContent(), localPath);
 					EntityUtils.consume(entity);
-					return;
+					return true;
 				}
 			}
 			DctmErrorMsgHandling.AddMessageToList("Download failed: " + response.getStatusLine().getReasonPhrase() + "\n");
@@ -514,6 +533,7 @@ public class HttpRestUtil
 		{
 			DctmErrorMsgHandling.AddMessageToList("Downlaod failed: " + ex.Message + "\n");
 		}
+		return false;
 	}
 
 	/// <summary>

@@ -113,8 +113,8 @@ public class ParseResponseJson : Object
 
     public static string SimplifyVdocJson(string connTitle, string jsonFile, string objectId)
     {
-        // Only an empty string returns null here. A null jsonFile is not caught by this test.
-        if (jsonFile.Length == 0)
+        // A missing or empty response returns null here.
+        if (jsonFile == null || jsonFile.Length == 0)
         {
             return null;
         }
@@ -230,7 +230,7 @@ public class ParseResponseJson : Object
                                     // non-current-version pass. They make one extra service call
                                     // per entry, so a listing of 50 documents costs 50 calls. A
                                     // cabinet gets no call and is reported as not virtual.
-                                    if (serverPath.Length != 0 && currentVersionOnlyVar == 0)
+                                    if (serverPath != null && serverPath.Length != 0 && currentVersionOnlyVar == 0)
                                     {
                                         // When isCabinet is 1, an empty string is used in place of
                                         // the service reply, and the empty string falls through to
@@ -556,8 +556,8 @@ public class ParseResponseJson : Object
                 return contentType;
             }
 
-            // title is the entry title and may be null if the entry had none.
-            int dotIndex = title.LastIndexOf('.');
+            // title is the entry title and may be null if the entry had none; that gives "General".
+            int dotIndex = title == null ? -1 : title.LastIndexOf('.');
             if (dotIndex > 0)
             {
                 return title.Substring(dotIndex + 1);

@@ -11,6 +11,15 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     {
         Assert.True(connector.CreateHTTPConnection("sign-in", repo.Server, "sampleuser", "PASSWORD_PLACEHOLDER", "MyRepo"));
         Assert.Equal("", connector.GetErrorMessages());
+        // A second session keeps its own user: the first still sees another user's lock as not its own.
+        Assert.True(connector.CreateHTTPConnection("other", repo.Server, "otheruser", "other-password", "MyRepo"));
+        Assert.Equal("false", (string)Named(repo.SampleFolder(), "locked.txt")["isCheckedOutByCurrentUser"]);
+        Assert.Equal("true", (string)Named(Children(connector.GetChildren("other", repo.Folder + "/folders", repo.Folder + "/documents")), "locked.txt")["isCheckedOutByCurrentUser"]);
+        connector.CloseHttpConnection("other");
+        // A server URL that names no port signs in on the scheme's default port.
+        StartServer("http://127.0.0.1:80", 80);
+        Assert.True(connector.CreateHTTPConnection("default-port", "http://127.0.0.1", "sampleuser", "PASSWORD_PLACEHOLDER", "MyRepo"), connector.GetErrorMessages());
+        connector.CloseHttpConnection("default-port");
     }
 
     [Fact]
@@ -64,6 +73,11 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
         string path = connector.DownloadFile(Title, repo.Document("090007c280000301"));
         Assert.Equal(repo.Work + "\\Adobe\\FrameMaker\\Documentum\\" + Title + "\\Projects\\Samples\\readme.txt", path);
         Assert.Equal("Read me first.", File.ReadAllText(path));
+        // Binary content comes back byte for byte.
+        byte[] bytes = { 0x25, 0x50, 0xFF, 0x00, 0x80, 0xC3, 0x0A };
+        string binary = Path.Combine(repo.Work, "binary-" + Guid.NewGuid().ToString("N") + ".pdf");
+        File.WriteAllBytes(binary, bytes);
+        Assert.Equal(bytes, File.ReadAllBytes(connector.DownloadFile(Title, connector.CreateFile(Title, repo.Folder, binary))));
     }
 
     [Fact]

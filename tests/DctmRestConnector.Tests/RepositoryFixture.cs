@@ -26,8 +26,15 @@ public sealed class RepositoryFixture
         listener.Stop();
         Server = "http://127.0.0.1:" + port;
         Folder = Server + "/dctm-rest/repositories/MyRepo/folders/0c0007c280005d21";
+        StartServer(Server, port);
+        Assert.True(Connector.CreateHTTPConnection(Title, Server, "sampleuser", "PASSWORD_PLACEHOLDER", "MyRepo"), Connector.GetErrorMessages());
+    }
+
+    // Starts a stand-in with a repository of its own at url and waits until its port takes connections.
+    public static void StartServer(string url, int port)
+    {
         var entryPoint = Assembly.Load("DctmRestServer").EntryPoint;
-        new Thread(() => entryPoint.Invoke(null, new object[] { new[] { "--urls", Server, "--Logging:LogLevel:Default=Warning" } })) { IsBackground = true }.Start();
+        new Thread(() => entryPoint.Invoke(null, new object[] { new[] { "--urls", url, "--Logging:LogLevel:Default=Warning" } })) { IsBackground = true }.Start();
         for (var wait = DateTime.UtcNow.AddSeconds(30); ; Thread.Sleep(100))
         {
             try
@@ -39,7 +46,6 @@ public sealed class RepositoryFixture
             {
             }
         }
-        Assert.True(Connector.CreateHTTPConnection(Title, Server, "sampleuser", "PASSWORD_PLACEHOLDER", "MyRepo"), Connector.GetErrorMessages());
     }
 
     public string Document(string id) => Server + "/dctm-rest/repositories/MyRepo/documents/" + id;

@@ -22,7 +22,7 @@ public class RuleTests(RepositoryFixture repo) : RepositoryTests(repo)
     [Fact]
     public void CheckoutOfADocumentLockedByAnotherUserFails()
     {
-        connector.CheckoutFile(Title, repo.Document("090007c280000308"));
+        Assert.Null(connector.CheckoutFile(Title, repo.Document("090007c280000308")));
         Assert.Contains("Lock failed: Conflict\n", connector.GetErrorMessages());
         var locked = Named(repo.SampleFolder(), "locked.txt");
         Assert.Equal("true", (string)locked["isCheckedOut"]);

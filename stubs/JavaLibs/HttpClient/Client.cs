@@ -118,6 +118,12 @@ namespace org.apache.http.impl.client
             this.client = client;
         }
 
+        // Releases the client's pooled connections; a request sent after this throws.
+        public virtual void close()
+        {
+            client.Dispose();
+        }
+
         public virtual HttpResponse execute(HttpHost target, HttpRequestBase request, HttpClientContext context)
         {
             var uri = request.uri.IsAbsoluteUri ? request.uri : new global::System.Uri(target.toUri(), request.uri);
