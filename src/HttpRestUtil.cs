@@ -223,11 +223,8 @@ public class HttpRestUtil
 		CloseableHttpClient httpClient = getHttpClientForDctmServer(server, userName, password, repository);
 		if (httpClient != null)
 		{
-			DctmUserPreference previous = (DctmUserPreference)m_dctmUserPrefMap.put(connTitle, new DctmUserPreference(server, userName, password, repository, httpClient));
-			if (previous != null)
-			{
-				previous.getClient().close();
-			}
+			CloseConnection(connTitle);
+			m_dctmUserPrefMap.put(connTitle, new DctmUserPreference(server, userName, password, repository, httpClient));
 			return true;
 		}
 		return false;
