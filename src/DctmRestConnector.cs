@@ -1,6 +1,5 @@
 using System;
 using java.lang;
-using IKVM.Attributes;
 
 /// <summary>
 /// Facade over HttpRestUtil, ParseResponseJson and DctmErrorMsgHandling; every call names its
@@ -8,14 +7,10 @@ using IKVM.Attributes;
 /// </summary>
 public class DctmRestConnector : java.lang.Object
 {
-    [IKVM.Attributes.LineNumberTable(2)]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public DctmRestConnector()
     {
     }
     
-    [LineNumberTable(new byte[] { 159, 165, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual bool CreateHTTPConnection(string connTitle, string server, string userName, string password, string repository) {
         // Clears the collected error messages first, so GetErrorMessages reports only what this
         // call produced.
@@ -23,8 +18,6 @@ public class DctmRestConnector : java.lang.Object
         return HttpRestUtil.CreateConnection(connTitle, server, userName, password, repository);
     }
     
-    [LineNumberTable(new byte[] { 159, 177, 101, 103 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string GetCabinets(string connTitle) {
         DctmErrorMsgHandling.InitErrorMessages();
         string response = HttpRestUtil.GetCabinetsAsString(connTitle);
@@ -34,8 +27,6 @@ public class DctmRestConnector : java.lang.Object
         return result;
     }
     
-    [LineNumberTable(new byte[] { 37, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string CreateFile(string connTitle, string containerNode, string filepath) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.CreateDocument(connTitle, containerNode, filepath);
@@ -45,8 +36,6 @@ public class DctmRestConnector : java.lang.Object
     /// Sample run: open a session, list cabinets, then upload one local file into a folder given by
     /// its full REST URI.
     /// </summary>
-    [LineNumberTable(new byte[] { 159, 147, 102, 127, 1, 110, 232, 75, 114 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static void main(string[] args) {
         DctmRestConnector connector = new DctmRestConnector();
         string connTitle = "MyRepo";
@@ -64,15 +53,11 @@ public class DctmRestConnector : java.lang.Object
         java.lang.System.@out.println(connector.GetErrorMessages());
     }
     
-    [LineNumberTable(new byte[] { 159, 171, 101, 104 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual void CloseHttpConnection(string connTitle) {
         DctmErrorMsgHandling.InitErrorMessages();
         HttpRestUtil.CloseConnection(connTitle);
     }
     
-    [LineNumberTable(new byte[] { 159, 184, 101, 104, 104 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string GetChildren(string connTitle, string folderPath, string documentPath) {
         // Every operation except GetErrorMessages resets the error list on entry, so read errors
         // before making the next call.
@@ -85,22 +70,16 @@ public class DctmRestConnector : java.lang.Object
         return result;
     }
     
-    [LineNumberTable(new byte[] { 0, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string DownloadFile(string connTitle, string serverPath) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.DownloadNode(connTitle, serverPath);
     }
     
-    [LineNumberTable(new byte[] { 6, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string CheckoutFile(string connTitle, string serverPath) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.CheckoutNode(connTitle, serverPath);
     }
     
-    [LineNumberTable(new byte[] { 12, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual bool CancelCheckoutFile(string connTitle, string serverPath) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.CancelCheckoutNode(connTitle, serverPath);
@@ -109,29 +88,21 @@ public class DctmRestConnector : java.lang.Object
     /// <summary>
     /// versionType is passed on unchanged; this method sets no range for it.
     /// </summary>
-    [LineNumberTable(new byte[] { 22, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual bool CheckinFile(string connTitle, string nodepath, int versionType, string versionLabel, string description) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.CheckinNode(connTitle, nodepath, versionType, versionLabel, description);
     }
     
-    [LineNumberTable(new byte[] { 31, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual bool DeleteNode(string connTitle, string nodeUri) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.DeleteNode(connTitle, nodeUri);
     }
     
-    [LineNumberTable(new byte[] { 43, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual bool PathExists(string connTitle, string nodeUri) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.PathExists(connTitle, nodeUri);
     }
     
-    [LineNumberTable(new byte[] { 49, 101, 104, 137 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string GetVirtualDocChildren(string connTitle, string nodePath) {
         DctmErrorMsgHandling.InitErrorMessages();
         // The object id must be looked up before the children request, because both the request
@@ -144,15 +115,11 @@ public class DctmRestConnector : java.lang.Object
         return result;
     }
     
-    [LineNumberTable(new byte[] { 58, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string GetNodeVersions(string connTitle, string nodePath) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.GetNodeVersion(connTitle, nodePath);
     }
     
-    [LineNumberTable(new byte[] { 64, 101 })]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string NewFolder(string connTitle, string nodePath, string folderName) {
         DctmErrorMsgHandling.InitErrorMessages();
         return HttpRestUtil.CreateFolder(connTitle, nodePath, folderName);
@@ -162,8 +129,6 @@ public class DctmRestConnector : java.lang.Object
     /// Reads the list without resetting it, so the messages stay until the next operation clears
     /// them.
     /// </summary>
-    [LineNumberTable(120)]
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public virtual string GetErrorMessages() {
         return DctmErrorMsgHandling.GetStringListAsString();
     }

@@ -1,19 +1,4 @@
-// Stand-in for the two pieces of IKVM's runtime that src/ names: the LineNumberTable attribute and ByteCodeHelper.MapException.
-namespace IKVM.Attributes
-{
-    [global::System.AttributeUsage(global::System.AttributeTargets.All)]
-    public sealed class LineNumberTableAttribute : global::System.Attribute
-    {
-        public LineNumberTableAttribute(int line)
-        {
-        }
-
-        public LineNumberTableAttribute(byte[] table)
-        {
-        }
-    }
-}
-
+// Stand-in for the piece of IKVM's runtime that src/ names: ByteCodeHelper.MapException.
 namespace IKVM.Runtime
 {
     public static class ByteCodeHelper
