@@ -14,7 +14,7 @@ public class DctmAppData : java.lang.Object
         {
             // The title is used as a single path segment without any checks, so a title containing
             // backslashes gives nested folders.
-            string text = new java.lang.StringBuilder(java.lang.String.valueOf((object)appDataPath)).append("\\").append(connTitle)
+            string text = new java.lang.StringBuilder(java.lang.String.valueOf(appDataPath)).append("\\").append(connTitle)
                 .toString();
             java.io.File file = new java.io.File(text);
             if (!file.exists())
@@ -32,7 +32,7 @@ public class DctmAppData : java.lang.Object
                 throw;
             }
 
-            java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage((System.Exception)ex2));
+            java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage(ex2));
             result = null;
         }
 
@@ -46,7 +46,7 @@ public class DctmAppData : java.lang.Object
     static DctmAppData()
     {
         appDataPath = new java.lang.StringBuilder(java.lang.String
-            .valueOf((object)java.lang.System.getenv("APPDATA"))).append("\\Adobe\\FrameMaker\\Documentum").toString();
+            .valueOf(java.lang.System.getenv("APPDATA"))).append("\\Adobe\\FrameMaker\\Documentum").toString();
     }
 
     public DctmAppData()

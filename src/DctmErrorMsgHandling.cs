@@ -8,9 +8,9 @@ public class DctmErrorMsgHandling : java.lang.Object
 {
     private static java.util.HashSet m_stringList;
 
-    public static void AddMessageToList(string @string)
+    public static void AddMessageToList(string message)
     {
-        m_stringList.add((object)@string);
+        m_stringList.add(message);
     }
 
     public static void InitErrorMessages()
@@ -20,17 +20,17 @@ public class DctmErrorMsgHandling : java.lang.Object
 
     public static string GetStringListAsString()
     {
-        java.lang.StringBuffer obj = new java.lang.StringBuffer();
+        java.lang.StringBuffer buffer = new java.lang.StringBuffer();
         java.util.Iterator iterator = m_stringList.iterator();
         while (iterator.hasNext())
         {
             string stringValue = (string)iterator.next();
-            obj.append(stringValue);
+            buffer.append(stringValue);
         }
 
         // Messages are joined with no separator, and HashSet does not keep them in the order they
         // were added.
-        return obj.toString();
+        return buffer.toString();
     }
 
     static DctmErrorMsgHandling()

@@ -26,7 +26,7 @@ public class DctmUserPreference : java.lang.Object
         setRepository(repository);
         // The root node is built only here from the constructor arguments. Calling setServer or
         // setRepository later does not rebuild it, so it can get out of step with them.
-        setRootNode(new java.lang.StringBuilder(java.lang.String.valueOf((object)server)).append("/").append(repository).append("/cabinets")
+        setRootNode(new java.lang.StringBuilder(java.lang.String.valueOf(server)).append("/").append(repository).append("/cabinets")
             .toString());
         setClient(client);
     }

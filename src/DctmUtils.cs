@@ -4,7 +4,7 @@ public class DctmUtils : java.lang.Object
 {
     public static void WriteStringToFile(string filePath, string data)
     {
-        java.lang.Integer num;
+        int separatorIndex;
         java.io.File file;
         java.io.FileWriter fileWriter;
         java.io.BufferedWriter bufferedWriter;
@@ -12,12 +12,12 @@ public class DctmUtils : java.lang.Object
         {
             // Only a backslash counts as a folder separator here, so a path using forward slashes
             // gets no folders created before the file is opened.
-            num = java.lang.Integer.valueOf(java.lang.String.instancehelper_lastIndexOf(filePath, "\\"));
+            separatorIndex = java.lang.String.instancehelper_lastIndexOf(filePath, "\\");
             // An index of zero or less means no backslash after the first character, so there is
             // no parent folder to create.
-            if (num.intValue() > 0)
+            if (separatorIndex > 0)
             {
-                file = new java.io.File(java.lang.String.instancehelper_substring(filePath, 0, num.intValue()));
+                file = new java.io.File(java.lang.String.instancehelper_substring(filePath, 0, separatorIndex));
                 if (!file.exists())
                 {
                     file.mkdirs();
@@ -32,12 +32,12 @@ public class DctmUtils : java.lang.Object
             bufferedWriter = new java.io.BufferedWriter((java.io.Writer)fileWriter);
             try
             {
-                ((java.io.Writer)bufferedWriter).write(data);
+                bufferedWriter.write(data);
             }
             finally
             {
                 bufferedWriter.close();
-                ((java.io.OutputStreamWriter)fileWriter).close();
+                fileWriter.close();
             }
         }
         catch (System.Exception ex)
@@ -50,7 +50,7 @@ public class DctmUtils : java.lang.Object
                 throw;
             }
 
-            java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage((System.Exception)ex2));
+            java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage(ex2));
         }
     }
 
@@ -60,12 +60,12 @@ public class DctmUtils : java.lang.Object
     /// </summary>
     public static string GetStringFromInputStream(java.io.InputStream @is)
     {
-        java.io.BufferedReader bufferedReader = (java.io.BufferedReader)null;
+        java.io.BufferedReader bufferedReader = null;
         java.lang.StringBuilder stringBuilder = new java.lang.StringBuilder();
         string line;
         try
         {
-            bufferedReader = new java.io.BufferedReader((java.io.Reader)new java.io.InputStreamReader(@is));
+            bufferedReader = new java.io.BufferedReader(new java.io.InputStreamReader(@is));
             // readLine drops line terminators and lines are appended with nothing between them, so
             // "a\nb" comes back as "ab".
             while ((line = bufferedReader.readLine()) != null)
@@ -131,15 +131,15 @@ public class DctmUtils : java.lang.Object
             fileOutputStream = new java.io.FileOutputStream(file);
             try
             {
-                org.apache.commons.io.IOUtils.copyLarge((java.io.InputStream)instream, (java.io.OutputStream)fileOutputStream);
+                org.apache.commons.io.IOUtils.copyLarge(instream, fileOutputStream);
                 // The input stream is closed here on success only; if the copy throws, it is left open
                 // for the caller.
                 instream.close();
-                ((java.io.OutputStream)fileOutputStream).flush();
+                fileOutputStream.flush();
             }
             finally
             {
-                ((java.io.OutputStream)fileOutputStream).close();
+                fileOutputStream.close();
             }
         }
         catch (System.Exception ex)
@@ -150,7 +150,7 @@ public class DctmUtils : java.lang.Object
                 throw;
             }
 
-            java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage((System.Exception)ex2));
+            java.lang.System.@out.println(java.lang.Throwable.instancehelper_getMessage(ex2));
             throw;
         }
     }
