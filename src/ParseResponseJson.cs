@@ -27,9 +27,9 @@ public class ParseResponseJson : Object
             JSONObject jsonObject = (JSONObject)obj;
             if (jsonObject.containsKey("links"))
             {
-                object tmpObj = jsonObject.get("links");
-                string folderLink = getNodeLinkAsString(tmpObj, type);
-                return folderLink;
+                object links = jsonObject.get("links");
+                string link = getNodeLinkAsString(links, type);
+                return link;
             }
         }
         catch (Exception e)
@@ -67,11 +67,11 @@ public class ParseResponseJson : Object
         return null;
     }
 
-    public static string SimplifyJson(string connTitle, string jsonFile1, string jsonFile2)
+    public static string SimplifyJson(string connTitle, string folderJson, string documentJson)
     {
         // Null is returned only when both responses are null or empty. If just one is present,
         // that one alone is parsed.
-        if ((jsonFile1 == null || jsonFile1.Length == 0) && (jsonFile2 == null || jsonFile2.Length == 0))
+        if ((folderJson == null || folderJson.Length == 0) && (documentJson == null || documentJson.Length == 0))
         {
             return null;
         }
@@ -87,8 +87,8 @@ public class ParseResponseJson : Object
             // The first response is parsed with currentVersionOnly set, which skips the lock-owner
             // and virtual-document fields for its entries. The second response gets the full set.
             // Its entries follow the first response's entries in the output.
-            parseJson(connTitle, jsonFile1, true);
-            parseJson(connTitle, jsonFile2, false);
+            parseJson(connTitle, folderJson, true);
+            parseJson(connTitle, documentJson, false);
 
             jsonObject.put("children", m_OutArray);
 
@@ -111,10 +111,10 @@ public class ParseResponseJson : Object
         return null;
     }
 
-    public static string SimplifyVdocJson(string connTitle, string jsonFile, string objectId)
+    public static string SimplifyVdocJson(string connTitle, string childrenJson, string objectId)
     {
         // A missing or empty response returns null here.
-        if (jsonFile == null || jsonFile.Length == 0)
+        if (childrenJson == null || childrenJson.Length == 0)
         {
             return null;
         }
@@ -123,7 +123,7 @@ public class ParseResponseJson : Object
         {
             JSONObject jsonObject = new JSONObject();
             m_OutArray.clear();
-            parseVdocJson(connTitle, jsonFile, objectId);
+            parseVdocJson(connTitle, childrenJson, objectId);
 
             jsonObject.put("children", m_OutArray);
 
@@ -145,8 +145,6 @@ public class ParseResponseJson : Object
 
     private static void parseJson(string connTitle, string myJsonString, bool currentVersionOnly)
     {
-        // currentVersionOnly is carried as 1 or 0 and compared against 0 below.
-        int currentVersionOnlyVar = currentVersionOnly ? 1 : 0;
         // The current user is fetched before the empty-input check, so the connection is queried
         // even when there is nothing to parse.
         string currentUser = HttpRestUtil.GetCurrentUser(connTitle);
@@ -165,10 +163,10 @@ public class ParseResponseJson : Object
 
             if (jsonObject.containsKey("entries"))
             {
-                object tmpObject = jsonObject.get("entries");
-                if (tmpObject is JSONArray)
+                object entries = jsonObject.get("entries");
+                if (entries is JSONArray)
                 {
-                    JSONArray jsonArrayFromString = (JSONArray)tmpObject;
+                    JSONArray jsonArrayFromString = (JSONArray)entries;
 
                     for (int i = 0; i < jsonArrayFromString.size(); i++)
                     {
@@ -178,35 +176,35 @@ public class ParseResponseJson : Object
                         if (jsonArrayFromString.get(i) is JSONObject)
                         {
                             JSONObject jsonObjOut = new JSONObject();
-                            object objTmp1 = jsonArrayFromString.get(i);
+                            JSONObject entry = (JSONObject)jsonArrayFromString.get(i);
 
                             string serverPath = null;
                             string entryTitle = null;
                             int isCabinet = 0;
 
-                            if (((JSONObject)objTmp1).containsKey("id"))
+                            if (entry.containsKey("id"))
                             {
-                                jsonObjOut.put("serverPath", ((JSONObject)objTmp1).get("id").ToString());
-                                serverPath = ((JSONObject)objTmp1).get("id").ToString();
+                                jsonObjOut.put("serverPath", entry.get("id").ToString());
+                                serverPath = entry.get("id").ToString();
                             }
 
-                            if (((JSONObject)objTmp1).containsKey("title"))
+                            if (entry.containsKey("title"))
                             {
-                                entryTitle = ((JSONObject)objTmp1).get("title").ToString();
+                                entryTitle = entry.get("title").ToString();
                                 jsonObjOut.put("name", entryTitle);
                             }
 
-                            if (((JSONObject)objTmp1).containsKey("content"))
+                            if (entry.containsKey("content"))
                             {
-                                object objTmp2 = ((JSONObject)objTmp1).get("content");
+                                JSONObject content = (JSONObject)entry.get("content");
 
-                                if (((JSONObject)objTmp2).containsKey("properties"))
+                                if (content.containsKey("properties"))
                                 {
-                                    object objTmp3 = ((JSONObject)objTmp2).get("properties");
+                                    JSONObject properties = (JSONObject)content.get("properties");
 
-                                    if (((JSONObject)objTmp3).containsKey("r_object_type"))
+                                    if (properties.containsKey("r_object_type"))
                                     {
-                                        string objType = ((JSONObject)objTmp3).get("r_object_type").ToString();
+                                        string objType = properties.get("r_object_type").ToString();
                                         string containerType = getContainerType(objType);
                                         // isCabinet is recorded here so the virtual-document
                                         // lookup below can be skipped for cabinets.
@@ -219,9 +217,9 @@ public class ParseResponseJson : Object
                                     // The "r_lock_owner" key may hold an empty string. That is
                                     // reported as not checked out, and so not checked out by the
                                     // current user.
-                                    if (currentVersionOnlyVar == 0 && ((JSONObject)objTmp3).containsKey("r_lock_owner"))
+                                    if (!currentVersionOnly && properties.containsKey("r_lock_owner"))
                                     {
-                                        string checkedoutLockOwner = ((JSONObject)objTmp3).get("r_lock_owner").ToString();
+                                        string checkedoutLockOwner = properties.get("r_lock_owner").ToString();
                                         jsonObjOut.put("isCheckedOutByCurrentUser", getCheckedoutCurrentUser(currentUser, checkedoutLockOwner));
                                         jsonObjOut.put("isCheckedOut", getCheckoutState(checkedoutLockOwner));
                                     }
@@ -230,7 +228,7 @@ public class ParseResponseJson : Object
                                     // non-current-version pass. They make one extra service call
                                     // per entry, so a listing of 50 documents costs 50 calls. A
                                     // cabinet gets no call and is reported as not virtual.
-                                    if (serverPath != null && serverPath.Length != 0 && currentVersionOnlyVar == 0)
+                                    if (serverPath != null && serverPath.Length != 0 && !currentVersionOnly)
                                     {
                                         // When isCabinet is 1, an empty string is used in place of
                                         // the service reply, and the empty string falls through to
@@ -246,25 +244,25 @@ public class ParseResponseJson : Object
                                         }
                                     }
 
-                                    if (((JSONObject)objTmp3).containsKey("a_content_type"))
+                                    if (properties.containsKey("a_content_type"))
                                     {
-                                        string resp = ((JSONObject)objTmp3).get("a_content_type").ToString();
+                                        string resp = properties.get("a_content_type").ToString();
                                         string contentType = getContentType(resp, entryTitle);
                                         jsonObjOut.put("fileType", contentType);
                                     }
 
-                                    if (((JSONObject)objTmp3).containsKey("r_object_id"))
+                                    if (properties.containsKey("r_object_id"))
                                     {
-                                        string resp = ((JSONObject)objTmp3).get("r_object_id").ToString();
+                                        string resp = properties.get("r_object_id").ToString();
                                         jsonObjOut.put("objectId", resp);
                                     }
 
                                     // Multiple labels are joined with commas, for example
                                     // ["1.0","CURRENT"] becomes "1.0,CURRENT". An empty label list
                                     // adds no versionLabel key.
-                                    if (((JSONObject)objTmp3).containsKey("r_version_label"))
+                                    if (properties.containsKey("r_version_label"))
                                     {
-                                        string resp = getVersionLabel(objTmp3);
+                                        string resp = getVersionLabel(properties);
                                         if (resp != null && resp.Length != 0)
                                         {
                                             jsonObjOut.put("versionLabel", resp);
@@ -272,13 +270,13 @@ public class ParseResponseJson : Object
                                     }
                                 }
 
-                                if (((JSONObject)objTmp2).containsKey("links"))
+                                if (content.containsKey("links"))
                                 {
-                                    object objTmp3 = ((JSONObject)objTmp2).get("links");
+                                    object links = content.get("links");
                                     // Both link kinds are looked up on the same links array, and
                                     // only non-empty hrefs are written out.
-                                    string folderLink = getNodeLinkAsString(objTmp3, "linkrel/folders");
-                                    string docLink = getNodeLinkAsString(objTmp3, "linkrel/documents");
+                                    string folderLink = getNodeLinkAsString(links, "linkrel/folders");
+                                    string docLink = getNodeLinkAsString(links, "linkrel/documents");
                                     
                                     if (folderLink != null && folderLink.Length != 0)
                                     {
@@ -324,10 +322,10 @@ public class ParseResponseJson : Object
 
             if (jsonObject.containsKey("entries"))
             {
-                object tmpObject = jsonObject.get("entries");
-                if (tmpObject is JSONArray)
+                object entries = jsonObject.get("entries");
+                if (entries is JSONArray)
                 {
-                    JSONArray jsonArrayFromString = (JSONArray)tmpObject;
+                    JSONArray jsonArrayFromString = (JSONArray)entries;
 
                     for (int i = 0; i < jsonArrayFromString.size(); i++)
                     {
@@ -335,36 +333,36 @@ public class ParseResponseJson : Object
                         {
                             string entryTitle = null;
                             JSONObject jsonObjOut = new JSONObject();
-                            object objTmp1 = jsonArrayFromString.get(i);
+                            JSONObject entry = (JSONObject)jsonArrayFromString.get(i);
 
-                            if (((JSONObject)objTmp1).containsKey("content"))
+                            if (entry.containsKey("content"))
                             {
-                                object objTmp2 = ((JSONObject)objTmp1).get("content");
+                                JSONObject content = (JSONObject)entry.get("content");
 
-                                if (((JSONObject)objTmp2).containsKey("properties"))
+                                if (content.containsKey("properties"))
                                 {
-                                    object objTmp3 = ((JSONObject)objTmp2).get("properties");
+                                    JSONObject properties = (JSONObject)content.get("properties");
 
-                                    if (((JSONObject)objTmp3).containsKey("r_object_id"))
+                                    if (properties.containsKey("r_object_id"))
                                     {
                                         // The document whose id matches objectId is left out of
                                         // its own listing. The continue skips this entry before
                                         // anything is added to the output.
-                                        if (objectId.Equals(((JSONObject)objTmp3).get("r_object_id").ToString()))
+                                        if (objectId.Equals(properties.get("r_object_id").ToString()))
                                         {
                                             continue;
                                         }
                                     }
 
-                                    if (((JSONObject)objTmp3).containsKey("object_name"))
+                                    if (properties.containsKey("object_name"))
                                     {
-                                        entryTitle = ((JSONObject)objTmp3).get("object_name").ToString();
+                                        entryTitle = properties.get("object_name").ToString();
                                         jsonObjOut.put("name", entryTitle);
                                     }
 
-                                    if (((JSONObject)objTmp3).containsKey("r_object_type"))
+                                    if (properties.containsKey("r_object_type"))
                                     {
-                                        string objType = ((JSONObject)objTmp3).get("r_object_type").ToString();
+                                        string objType = properties.get("r_object_type").ToString();
                                         jsonObjOut.put("type", getContainerType(objType));
                                         jsonObjOut.put("isContainer", getIsContainer(objType));
                                     }
@@ -378,9 +376,9 @@ public class ParseResponseJson : Object
                                         jsonObjOut.put("isContainer", "false");
                                     }
 
-                                    if (((JSONObject)objTmp3).containsKey("r_lock_owner"))
+                                    if (properties.containsKey("r_lock_owner"))
                                     {
-                                        string checkedoutLockOwner = ((JSONObject)objTmp3).get("r_lock_owner").ToString();
+                                        string checkedoutLockOwner = properties.get("r_lock_owner").ToString();
                                         jsonObjOut.put("isCheckedOutByCurrentUser", getCheckedoutCurrentUser(currentUser, checkedoutLockOwner));
                                         jsonObjOut.put("isCheckedOut", getCheckoutState(checkedoutLockOwner));
                                     }
@@ -390,22 +388,22 @@ public class ParseResponseJson : Object
                                         jsonObjOut.put("isCheckedOut", "false");
                                     }
 
-                                    if (((JSONObject)objTmp3).containsKey("a_content_type"))
+                                    if (properties.containsKey("a_content_type"))
                                     {
-                                        string resp = ((JSONObject)objTmp3).get("a_content_type").ToString();
+                                        string resp = properties.get("a_content_type").ToString();
                                         string contentType = getContentType(resp, entryTitle);
                                         jsonObjOut.put("fileType", contentType);
                                     }
                                 }
                             }
 
-                            if (((JSONObject)objTmp1).containsKey("links"))
+                            if (entry.containsKey("links"))
                             {
-                                object objTmp2 = ((JSONObject)objTmp1).get("links");
+                                object links = entry.get("links");
                                 // For virtual-document children, serverPath holds the href of the
                                 // "edit" link rather than the entry id used by parseJson. It is
                                 // null when no such link exists.
-                                jsonObjOut.put("serverPath", getNodeLinkAsString(objTmp2, "edit"));
+                                jsonObjOut.put("serverPath", getNodeLinkAsString(links, "edit"));
                             }
 
                             m_OutArray.add(jsonObjOut);
@@ -420,26 +418,26 @@ public class ParseResponseJson : Object
         }
     }
 
-    private static string getNodeLinkAsString(object objTmp3, string rel)
+    private static string getNodeLinkAsString(object links, string rel)
     {
         try
         {
-            if (objTmp3 is JSONArray)
+            if (links is JSONArray)
             {
-                JSONArray jsonLinksArray = (JSONArray)objTmp3;
+                JSONArray jsonLinksArray = (JSONArray)links;
 
                 for (int i = 0; i < jsonLinksArray.size(); i++)
                 {
                     if (jsonLinksArray.get(i) is JSONObject)
                     {
-                        object objLinkTmp = jsonLinksArray.get(i);
+                        JSONObject link = (JSONObject)jsonLinksArray.get(i);
                         // A rel only has to end with the requested value. For example,
                         // "linkrel/folders" matches a full URI ending in that text. The first
                         // matching link that also has an href wins, and later matches are ignored.
-                        if (((JSONObject)objLinkTmp).containsKey("rel") && ((JSONObject)objLinkTmp).get("rel").ToString().EndsWith(rel, StringComparison.Ordinal)
-                            && ((JSONObject)objLinkTmp).containsKey("href"))
+                        if (link.containsKey("rel") && link.get("rel").ToString().EndsWith(rel, StringComparison.Ordinal)
+                            && link.containsKey("href"))
                         {
-                            return ((JSONObject)objLinkTmp).get("href").ToString();
+                            return link.get("href").ToString();
                         }
                     }
                 }
@@ -452,26 +450,26 @@ public class ParseResponseJson : Object
         return null;
     }
 
-    private static string getNodeLinkAsString(object objTmp3, string rel, string title)
+    private static string getNodeLinkAsString(object links, string rel, string title)
     {
         try
         {
-            if (objTmp3 is JSONArray)
+            if (links is JSONArray)
             {
-                JSONArray jsonLinksArray = (JSONArray)objTmp3;
+                JSONArray jsonLinksArray = (JSONArray)links;
 
                 for (int i = 0; i < jsonLinksArray.size(); i++)
                 {
                     if (jsonLinksArray.get(i) is JSONObject)
                     {
-                        object objLinkTmp = jsonLinksArray.get(i);
+                        JSONObject link = (JSONObject)jsonLinksArray.get(i);
                         // This overload also requires the link title to end with the given title.
                         // Both suffix tests are ordinal, so they are case-sensitive.
-                        if (((JSONObject)objLinkTmp).containsKey("rel") && ((JSONObject)objLinkTmp).get("rel").ToString().EndsWith(rel, StringComparison.Ordinal)
-                            && ((JSONObject)objLinkTmp).containsKey("title") && ((JSONObject)objLinkTmp).get("title").ToString().EndsWith(title, StringComparison.Ordinal)
-                            && ((JSONObject)objLinkTmp).containsKey("href"))
+                        if (link.containsKey("rel") && link.get("rel").ToString().EndsWith(rel, StringComparison.Ordinal)
+                            && link.containsKey("title") && link.get("title").ToString().EndsWith(title, StringComparison.Ordinal)
+                            && link.containsKey("href"))
                         {
-                            return ((JSONObject)objLinkTmp).get("href").ToString();
+                            return link.get("href").ToString();
                         }
                     }
                 }
@@ -567,16 +565,16 @@ public class ParseResponseJson : Object
         return "General";
     }
 
-    private static string getVersionLabel(object r_version_label)
+    private static string getVersionLabel(object properties)
     {
         StringBuilder sb = new StringBuilder();
         // The "r_version_label" value is expected to be a JSON array. Each element is appended
         // using its text form.
-        JSONArray tmpArr = (JSONArray)((JSONObject)r_version_label).get("r_version_label");
-        for (int i = 0; i < tmpArr.size(); i++)
+        JSONArray labels = (JSONArray)((JSONObject)properties).get("r_version_label");
+        for (int i = 0; i < labels.size(); i++)
         {
-            sb.Append(tmpArr.get(i));
-            if (i < tmpArr.size() - 1)
+            sb.Append(labels.get(i));
+            if (i < labels.size() - 1)
             {
                 sb.Append(",");
             }
