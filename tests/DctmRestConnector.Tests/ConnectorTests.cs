@@ -2,12 +2,12 @@ using System.Text.Json.Nodes;
 using Xunit;
 using static RepositoryFixture;
 
-// One short test for each job, through DctmRestConnector (HttpRestUtil for jobs 16 and 17) as a caller uses it.
+// One short test for each call a caller makes, through DctmRestConnector (HttpRestUtil for converting to a virtual document and creating the relation type) as a caller uses it.
 [Collection("repository")]
 public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
 {
     [Fact]
-    public void Job01_SignIn()
+    public void SignIn()
     {
         Assert.True(connector.CreateHTTPConnection("sign-in", repo.Server, "sampleuser", "PASSWORD_PLACEHOLDER", "MyRepo"));
         Assert.Equal("", connector.GetErrorMessages());
@@ -23,7 +23,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job02_ListCabinets()
+    public void ListCabinets()
     {
         var cabinets = Children(connector.GetCabinets(Title));
         Assert.Equal(new[] { "Projects", "Templates" }, cabinets.Select(c => (string)c["name"]));
@@ -37,7 +37,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job03_ListFolderChildren()
+    public void ListFolderChildren()
     {
         var children = repo.SampleFolder();
         Assert.Equal("Drafts", (string)children[0]["name"]);
@@ -51,7 +51,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job04_UploadFile()
+    public void UploadFile()
     {
         string uri = repo.Upload("uploaded content");
         Assert.Contains(repo.SampleFolder(), c => (string)c["serverPath"] == uri);
@@ -59,7 +59,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job05_CreateFolder()
+    public void CreateFolder()
     {
         string uri = connector.NewFolder(Title, repo.Folder + "/folders", "Created");
         Assert.NotNull(uri);
@@ -68,7 +68,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job06_DownloadFile()
+    public void DownloadFile()
     {
         string path = connector.DownloadFile(Title, repo.Document("090007c280000301"));
         Assert.Equal(repo.Work + "\\Adobe\\FrameMaker\\Documentum\\" + Title + "\\Projects\\Samples\\readme.txt", path);
@@ -81,7 +81,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job07_CheckOut()
+    public void CheckOut()
     {
         string uri = repo.Upload("to check out");
         Assert.Equal("to check out", File.ReadAllText(connector.CheckoutFile(Title, uri)));
@@ -91,7 +91,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job08_CancelCheckout()
+    public void CancelCheckout()
     {
         string uri = repo.Upload("to cancel");
         connector.CheckoutFile(Title, uri);
@@ -100,7 +100,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job09_CheckIn()
+    public void CheckIn()
     {
         string uri = repo.Upload("version one");
         string local = connector.CheckoutFile(Title, uri);
@@ -118,7 +118,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job10_Delete()
+    public void Delete()
     {
         string uri = repo.Upload("to delete");
         Assert.True(connector.DeleteNode(Title, uri));
@@ -126,14 +126,14 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job11_PathExists()
+    public void PathExists()
     {
         Assert.True(connector.PathExists(Title, repo.Document("090007c280000301")));
         Assert.False(connector.PathExists(Title, repo.Document("090007c2800fffff")));
     }
 
     [Fact]
-    public void Job12_VirtualDocumentChildren()
+    public void VirtualDocumentChildren()
     {
         var children = Children(connector.GetVirtualDocChildren(Title, repo.Document("090007c280000305")));
         Assert.Equal(new[] { "Chapter1.fm", "Chapter2.fm" }, children.Select(c => (string)c["name"]));
@@ -142,7 +142,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job13_VersionHistory()
+    public void VersionHistory()
     {
         var versions = Children(connector.GetNodeVersions(Title, repo.Document("090007c280000304")));
         Assert.Equal(new[] { "1.1,CURRENT", "1.0" }, versions.Select(v => (string)v["versionLabel"]));
@@ -150,7 +150,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job14_ErrorMessages()
+    public void ErrorMessages()
     {
         Assert.Null(connector.GetChildren(Title, repo.Folder + "/missing", repo.Folder + "/missing"));
         Assert.Equal("Get Folder failed: Not Found\nGet Document failed: Not Found\n", connector.GetErrorMessages());
@@ -159,7 +159,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job15_CloseSession()
+    public void CloseSession()
     {
         Assert.True(connector.CreateHTTPConnection("closing", repo.Server, "sampleuser", "PASSWORD_PLACEHOLDER", "MyRepo"));
         connector.CloseHttpConnection("closing");
@@ -168,7 +168,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job16_ConvertToVirtual()
+    public void ConvertToVirtual()
     {
         string uri = repo.Upload("a book");
         string json = HttpRestUtil.ConvertToVirtual(Title, uri);
@@ -177,7 +177,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job17_CreateRelationType()
+    public void CreateRelationType()
     {
         var created = JsonNode.Parse(HttpRestUtil.CreateDMRelationType(Title))["properties"];
         Assert.Equal("dm_relation_type", (string)created["r_object_type"]);
@@ -188,7 +188,7 @@ public class ConnectorTests(RepositoryFixture repo) : RepositoryTests(repo)
     }
 
     [Fact]
-    public void Job18_SampleRun()
+    public void SampleRun()
     {
         string file = Path.Combine(repo.Work, "sample-" + Guid.NewGuid().ToString("N") + ".fm");
         File.WriteAllText(file, "sample");

@@ -1,7 +1,7 @@
 using Xunit;
 using static RepositoryFixture;
 
-// The rules and error paths that the jobs rest on, each once.
+// The rules and error paths that those calls rest on, each once.
 [Collection("repository")]
 public class RuleTests(RepositoryFixture repo) : RepositoryTests(repo)
 {
