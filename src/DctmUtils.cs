@@ -29,7 +29,7 @@ public class DctmUtils : java.lang.Object
             // The writer opens in append mode, so repeated calls add to the end of an existing
             // file instead of replacing it.
             fileWriter = new java.io.FileWriter(file.getAbsoluteFile(), true);
-            bufferedWriter = new java.io.BufferedWriter((java.io.Writer)fileWriter);
+            bufferedWriter = new java.io.BufferedWriter(fileWriter);
             try
             {
                 bufferedWriter.write(data);
